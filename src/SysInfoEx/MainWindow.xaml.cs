@@ -245,7 +245,10 @@ namespace SysInfoEx
             {
                 // If the key or its value is absent, the null result throws here, and the catch
                 // collapses row 8 so no bare label is shown.
-                ServiceID += Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Hewlett-Packard\HPActiveSupport\HPSF\Warranty").GetValue("Born_On_Date").ToString();
+                using (RegistryKey warranty = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Hewlett-Packard\HPActiveSupport\HPSF\Warranty"))
+                {
+                    ServiceID += warranty.GetValue("Born_On_Date").ToString();
+                }
             }
             catch 
             {
@@ -253,11 +256,17 @@ namespace SysInfoEx
                 DataGrid.RowDefinitions[8].Height = new GridLength(00, GridUnitType.Star);
             }
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT Capacity FROM Win32_PhysicalMemory");
             ulong totalmemory = 0;
-            foreach (ManagementObject queryObj in searcher.Get())
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT Capacity FROM Win32_PhysicalMemory"))
+            using (ManagementObjectCollection memories = searcher.Get())
             {
-                totalmemory += Convert.ToUInt64(queryObj.Properties["Capacity"].Value);
+                foreach (ManagementObject queryObj in memories)
+                {
+                    using (queryObj)
+                    {
+                        totalmemory += Convert.ToUInt64(queryObj.Properties["Capacity"].Value);
+                    }
+                }
             }
             // Capacity is summed in bytes, then truncated to whole MB. For example, two 8192 MB
             // modules give 17179869184 bytes, which is 16384 MB and is shown as "16 GB". 1536 MB
