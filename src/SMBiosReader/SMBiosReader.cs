@@ -11,7 +11,7 @@ namespace SMBiosReader
     public class SMBiosReaderType0
     {
         public string BiosVersion { get; }
-        public string BIOSReleaseData { get; }
+        public string BIOSReleaseDate { get; }
 
         public SMBiosReaderType0() : this(SMBiosStructure.ReadFirmwareTable())
         {
@@ -21,7 +21,7 @@ namespace SMBiosReader
         {
             SMBiosStructure structure = SMBiosStructure.Find(table, 0);
             BiosVersion = structure.GetString(0x05);
-            BIOSReleaseData = structure.GetString(0x08);
+            BIOSReleaseDate = structure.GetString(0x08);
         }
     }
 
@@ -30,7 +30,7 @@ namespace SMBiosReader
     /// </summary>
     public class SMBiosReaderType1
     {
-        public string PuroductName { get; }
+        public string ProductName { get; }
         public string SerialNumber { get; }
         public string SkuNumber { get; }
 
@@ -41,7 +41,7 @@ namespace SMBiosReader
         public SMBiosReaderType1(byte[] table)
         {
             SMBiosStructure structure = SMBiosStructure.Find(table, 1);
-            PuroductName = structure.GetString(0x05);
+            ProductName = structure.GetString(0x05);
             SerialNumber = structure.GetString(0x07);
             SkuNumber = structure.GetString(0x19);
         }

@@ -222,10 +222,10 @@ namespace SysInfoEx
 
             SMBiosReader.SMBiosReaderType0 t0 = new SMBiosReader.SMBiosReaderType0();
             // Version and release date are joined with "-" after the label text.
-            Bios += t0.BiosVersion + "-" + t0.BIOSReleaseData;
+            Bios += t0.BiosVersion + "-" + t0.BIOSReleaseDate;
 
             SMBiosReader.SMBiosReaderType1 t1 = new SMBiosReader.SMBiosReaderType1();
-            ProductName += t1.PuroductName;
+            ProductName += t1.ProductName;
             ProductNumber += t1.SkuNumber;
             SerialNumber += t1.SerialNumber;
 

@@ -41,10 +41,10 @@ namespace SMBiosReader.Tests
 
             SMBiosReaderType0 t0 = new SMBiosReaderType0(table);
             Assert.Equal("T76 Ver. 01.12.00", t0.BiosVersion);
-            Assert.Equal("03/04/2024", t0.BIOSReleaseData);
+            Assert.Equal("03/04/2024", t0.BIOSReleaseDate);
 
             SMBiosReaderType1 t1 = new SMBiosReaderType1(table);
-            Assert.Equal("Contoso Notebook 14", t1.PuroductName);
+            Assert.Equal("Contoso Notebook 14", t1.ProductName);
             Assert.Equal("5CD3451X7Q", t1.SerialNumber);
             Assert.Equal("8A1B2PA#ABA", t1.SkuNumber);
 
@@ -70,7 +70,7 @@ namespace SMBiosReader.Tests
                 .Concat(Structure(4, 0x30, new[] { 0x10 }, "After the end"))
                 .ToArray();
 
-            Assert.Equal("", new SMBiosReaderType0(table).BIOSReleaseData);
+            Assert.Equal("", new SMBiosReaderType0(table).BIOSReleaseDate);
             SMBiosReaderType1 t1 = new SMBiosReaderType1(table);
             Assert.Equal("5CD3451X7Q", t1.SerialNumber);
             Assert.Equal("", t1.SkuNumber);
