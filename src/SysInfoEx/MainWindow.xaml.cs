@@ -253,7 +253,7 @@ namespace SysInfoEx
             catch 
             {
                 // A zero star height collapses the row, and the remaining rows share its space.
-                DataGrid.RowDefinitions[8].Height = new GridLength(00, GridUnitType.Star);
+                DataGrid.RowDefinitions[8].Height = new GridLength(0, GridUnitType.Star);
             }
 
             ulong totalmemory = 0;
