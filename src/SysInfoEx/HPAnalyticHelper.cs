@@ -28,7 +28,7 @@ namespace SysInfoEx
         /// Exceptions from the package lookup, the launch or the store URI are logged and
         /// swallowed, so callers never see a failure.
         /// </summary>
-        public static void LaunchchHpPrivacySettings()
+        public static void LaunchHpPrivacySettings()
         {
             try
             {
