@@ -75,7 +75,6 @@ namespace SysInfoEx
                 }
                 if (_userAnalyticsSession == null)
                 {
-                    _userAnalyticsSession = null;
                     LogHelper.WriteLog(LogHelper.LogType.Debug, "_userAnalyticsSession is null");
                     return;
                 }
